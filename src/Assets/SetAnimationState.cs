@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SetAnimationState : MonoBehaviour
+{
+    public string State;
+
+    void OnEnable()
+    {
+        GetComponent<Animator>().Play(State);
+    }
+}

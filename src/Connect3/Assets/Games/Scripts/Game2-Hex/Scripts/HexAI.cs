@@ -1,0 +1,154 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public static class HexAI
+{
+	private enum MoveRating {
+		None,
+		MakeBridge,
+		ForcedCloseBridge
+	};
+
+	public static HexPiece MakeMove(HexGame game) {
+		if (game._board[5, 5].Color == HexPiece.PieceColor.Empty)
+			return game._board[5, 5];
+		if (game.moveCounter == 1) {
+			game.HexInvertButton();
+			return null;
+		}
+		
+		int[,] ratings = new int[11, 11];
+		
+		
+		HexPiece.HexStruct[,] test = game.CopyBoard();
+		
+		List<HexPiece.HexStruct> available = new List<HexPiece.HexStruct>();
+		for (int i = 0; i < 11; i++) {
+			for (int j = 0; j < 11; j++) {
+				if (test[i, j].Color == HexPiece.PieceColor.Empty) {
+					available.Add(test[i, j]);
+				}
+			}	
+		}
+		
+		int runs = 2048;
+		for (int i = 0; i < runs; i++){
+			HexPiece.HexStruct[] empty = available.ToArray();
+			
+			HexPiece.PieceColor color = game.CurrentColor;
+			
+			int count = empty.Length;
+			while (count > 0) {
+				int pick = (int)(Random.value * count - 0.0000001f);
+				
+				test[empty[pick].Row, empty[pick].Col].Color = color;
+				
+				if (count > 0) empty[pick] = empty[count - 1];
+				count--;
+				
+				color = HexPiece.OpposingColor(color);
+				
+			}
+			
+			if (game.IsGameOver(game.CurrentColor, test).Count > 0) { // actual victory 
+				for (int row = 0; row < 11; row++) {
+					for (int j = 0; j < 11; j++) {
+						if (test[row, j].Color == game.CurrentColor)
+							ratings[row, j] += 1;
+					}	
+				}
+			}
+		}
+		for (int i = 0; i < 11; i++) {
+			for (int j = 0; j < 11; j++) {
+				if (game._board[i, j].Color == HexPiece.PieceColor.Empty && PathCheck(game._board[i, j], game._board, game))
+					ratings[i, j] /= 256;
+				
+			}	
+		}
+		
+		int bestRow = 0;
+		int bestCol = 0;
+		int bestRating = -1;
+		for (int i = 0; i < 11; i++) {
+			for (int j = 0; j < 11; j++) {
+				if (game._board[i, j].Color == HexPiece.PieceColor.Empty && ratings[i, j] > bestRating){
+					bestRow = i;
+					bestCol = j;
+					bestRating = ratings[i, j];
+				}	
+			}	
+		}
+		
+		return game._board[bestRow, bestCol];
+	}
+
+	public static List<HexPiece> GetNeighbours(HexPiece piece, HexPiece[,] board) {
+		return GetNeighbours(piece.Row, piece.Col, board);
+	}
+	
+	public static List<HexPiece> GetNeighbours(int row, int col, HexPiece[,] board) {
+		List<HexPiece> result = new List<HexPiece>();
+		if (row > 0)
+			result.Add(board[row - 1, col]);
+		if (row + 1 < 11)
+			result.Add(board[row + 1, col]);
+		if (col > 0)
+			result.Add(board[row, col - 1]);
+		if (col + 1 < 11)
+			result.Add(board[row, col + 1]);
+		if (row > 0 && col > 0)
+			result.Add(board[row - 1, col - 1]);
+		if (row + 1 < 11 && col + 1 < 11)
+			result.Add(board[row + 1, col + 1]);
+		return result;
+	}
+
+	public static bool AreNeighbours(HexPiece a, HexPiece b, HexPiece[,] board) {
+		return GetNeighbours(a, board).Contains(b);
+	}
+
+	public static HexPiece PathEnd(HexPiece a, HexPiece b, HexPiece[,] board) {
+		int rowDiff = a.Row - b.Row;
+		int colDiff = a.Col - b.Col;
+		int i = a.Row;
+		int j = a.Col;
+		while (i >= 0 && j >= 0 && i < 11 && j < 11 && board[i, j].Color == HexPiece.PieceColor.Empty) {
+			i += rowDiff;
+			j += colDiff;
+		}
+		return (i >= 0 && j >= 0 && i < 11 && j < 11) ? null : board[i - rowDiff, j - colDiff];
+	}
+	
+	public static bool PathCheck(HexPiece a, HexPiece[,] board, HexGame game) {
+		List<HexPiece> neigh = HexAI.GetNeighbours(a, board);
+		int numWhite = 0;
+		int numBlack = 0;
+		int whichWhite = -1;
+		int whichBlack = -1;
+		for (int i = 0; i < neigh.Count; i++) {
+			if (neigh[i].Color == HexPiece.PieceColor.White) {
+				numWhite++;
+				whichWhite = i;
+			}
+			if (neigh[i].Color == HexPiece.PieceColor.Black) {
+				numBlack++;
+				whichBlack = i;
+			}
+		}
+		
+		if (neigh.Count != 6 || numWhite != 1 || numBlack != 1) return false;
+		
+		HexPiece endPiece = null;
+		if (game.CurrentColor == HexPiece.PieceColor.White) {
+			endPiece = HexAI.PathEnd(a, neigh[whichWhite], board);
+		}else {
+			endPiece = HexAI.PathEnd(a, neigh[whichBlack], board);
+		}
+		if (endPiece == null) return false;
+		if (endPiece.Col == 0 || endPiece.Col == 10) return true;
+		
+		return false;
+	}
+	
+}
