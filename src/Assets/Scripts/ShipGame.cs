@@ -1034,7 +1034,7 @@ public class ShipGame : Game {
 					}
 				}
 				
-				if (PlayerRIO.opponent.AIDifficulty == AIDifficulty.Normal)	{
+				if (PlayerRIO.opponent.AIDifficulty == PlayerRIO.AiDifficultyLevel.Easy)	{
 					row = fieldsChosen[0].Row;
 					col = fieldsChosen[0].Col;
 				} else {

@@ -1,3 +1,10 @@
+public interface IRevPiece {
+	RevPiece.PieceColor Color { get; set; }
+	int Row { get; }
+	int Col { get; }
+	bool IsEmpty();
+}
+
 public class RevPieceBase : IRevPiece {
 	public RevPiece.PieceColor Color { get; set; }
 

@@ -4,6 +4,8 @@ using System.Linq;
 
 namespace Assets.Games.TicTacToe.Ai
 {
+    public enum PlayerType { Empty, X, O }
+
     public class Ai
     {
         public PlayerRIO.AiDifficultyLevel Difficulty { get; set; }

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using PlayerIOClient;
 using System.Linq;
 using System;
 

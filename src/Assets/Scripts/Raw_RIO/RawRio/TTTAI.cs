@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using UB2;
-using BubsPluginRIO2 = Space1.BubsPluginRIO2;
 
 public static class TTTAI {
 	private const float BIGPICMULTI = 0.25f;
@@ -146,7 +144,7 @@ public static class TTTAI {
 								}
 
 								//lower difficulty, disorient AI
-								if(PlayerRIO.opponent.AIDifficulty != BubsPluginRIO2.Raw.AIDifficulty.Easy || 
+								if(PlayerRIO.opponent.AIDifficulty != PlayerRIO.AiDifficultyLevel.Easy || 
 								   (minWorst <= -100f && (i != ii || j != jj))) {
 									if(mainboard[ii, jj] == TTTPiece.PieceColor.None) {
 										moveStrength += mainBoardMoveStrength[ii, jj];

@@ -10,7 +10,7 @@ public static class HexAI
 	};
 
 	public static HexPiece MakeMove(HexGame game) {
-		if (game._board[5, 5].Color == HexPiece.PieceColor.Empty)
+		if (game._board[5, 5].Color == HexPiece.PieceColor.None)
 			return game._board[5, 5];
 		if (game.moveCounter == 1) {
 			game.HexInvertButton();
@@ -25,7 +25,7 @@ public static class HexAI
 		List<HexPiece.HexStruct> available = new List<HexPiece.HexStruct>();
 		for (int i = 0; i < 11; i++) {
 			for (int j = 0; j < 11; j++) {
-				if (test[i, j].Color == HexPiece.PieceColor.Empty) {
+				if (test[i, j].Color == HexPiece.PieceColor.None) {
 					available.Add(test[i, j]);
 				}
 			}	
@@ -61,7 +61,7 @@ public static class HexAI
 		}
 		for (int i = 0; i < 11; i++) {
 			for (int j = 0; j < 11; j++) {
-				if (game._board[i, j].Color == HexPiece.PieceColor.Empty && PathCheck(game._board[i, j], game._board, game))
+				if (game._board[i, j].Color == HexPiece.PieceColor.None && PathCheck(game._board[i, j], game._board, game))
 					ratings[i, j] /= 256;
 				
 			}	
@@ -72,7 +72,7 @@ public static class HexAI
 		int bestRating = -1;
 		for (int i = 0; i < 11; i++) {
 			for (int j = 0; j < 11; j++) {
-				if (game._board[i, j].Color == HexPiece.PieceColor.Empty && ratings[i, j] > bestRating){
+				if (game._board[i, j].Color == HexPiece.PieceColor.None && ratings[i, j] > bestRating){
 					bestRow = i;
 					bestCol = j;
 					bestRating = ratings[i, j];
@@ -113,7 +113,7 @@ public static class HexAI
 		int colDiff = a.Col - b.Col;
 		int i = a.Row;
 		int j = a.Col;
-		while (i >= 0 && j >= 0 && i < 11 && j < 11 && board[i, j].Color == HexPiece.PieceColor.Empty) {
+		while (i >= 0 && j >= 0 && i < 11 && j < 11 && board[i, j].Color == HexPiece.PieceColor.None) {
 			i += rowDiff;
 			j += colDiff;
 		}

@@ -1,0 +1,4 @@
+public interface TTTIColor
+{
+	TTTPiece.PieceColor Color { get; }
+}
