@@ -48,6 +48,7 @@ public class DevToolbox : MonoBehaviour
 			((int)(UnityEngine.Random.value * 1000))   + PlayerRIO.recordSeparator + 
 			((int)(UnityEngine.Random.value * 1000))   + PlayerRIO.recordSeparator + 
 			((int)(UnityEngine.Random.value * 1000))   + PlayerRIO.recordSeparator + 
+			"00" + PlayerRIO.recordSeparator +
 			name;
     }
 
