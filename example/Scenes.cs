@@ -151,7 +151,9 @@ public static class Scenes
 		lobby.QuestionButton = Tappable<Button>("Question", null, 7, 4);
 		lobby.SplashScreen = Obj("Splash", null, 0, 0, false);
 		lobby.Tutorial1 = Obj("Tutorial1", null, 0, 0, false);
+		With<SetAnimationState>(lobby.Tutorial1).State = "Float";
 		lobby.Tutorial2 = Obj("Tutorial2", null, 0, 0, false);
+		With<SetAnimationState>(lobby.Tutorial2).State = "Float";
 		lobby.Offline = Obj("OfflineSign", null, 0, -4, false);
 
 		GameObject inviteListObject = Obj("Invites", null, 12, 3);
@@ -296,6 +298,9 @@ public static class Scenes
 	{
 		GameObject character = Obj(name, null, x, 0);
 		character.transform.localScale = new Vector3(x < 0 ? 1 : -1, 1, 1);
+		SortingLayerFor3d body = With<SortingLayerFor3d>(Obj(name + "Body", character, x, 0));
+		body.sortingLayerName = "Characters";
+		body.sortingOrder = 1;
 		return character;
 	}
 

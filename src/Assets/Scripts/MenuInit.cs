@@ -135,7 +135,7 @@ public class MenuInit : MonoBehaviour
                 SignedIn();
                 if (PlayerRIO.me.Name == "Rebel")
                     PlayerRIO.me.Name = UnityEngine.Social.localUser.userName;
-                PlayerRIO.cloudSave.LoadName();
+                PlayerRIO.cloudSave.SaveName();
                 StartCoroutine(PlayerRIO.cloudSave.LoadDataFromCloud());
             }
         });

@@ -1,0 +1,136 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+public class MenuTests
+{
+	static string Packed(string id, int points, int wins = 0)
+	{
+		var p = new PlayerRIO { Id = id, Name = "x", Flag = "00", StatWins = wins };
+		for (int i = 0; i < PlayerRIO.HistoryLen; i++) p.History[i] = points;
+		return p.Pack();
+	}
+
+	[Fact]
+	public void StartShowsTheSplashThenTheMenuWithWhatPlayerPrefsHold()
+	{
+		World.Fresh();
+		PlayerPrefs.SetString("UserName", "Ann");
+		PlayerPrefs.SetString("UserId", "id-ann");
+		PlayerPrefs.SetString("Game1", Packed("id-ann", 150));
+		EngineHost.LoadScene("Lobby");
+		GameObject splash = World.Find<LobbyList>().SplashScreen;
+		string output = World.Output(() => World.Run(0.2f));
+		Assert.True(splash.activeSelf);
+		Assert.Equal("GameSelect", Application.loadedLevelName);
+		Assert.Equal("Ann", PlayerRIO.me.Name);
+		Assert.Equal("id-ann", PlayerRIO.me.Id);
+		Assert.Equal("150★", World.Text("TilePoints"));
+		Assert.Null(EngineHost.Find("Tile", 1));
+		Assert.Contains("sign-in failed", output);
+		Assert.Contains("[AppLovin] SDK initialized", output);
+		Assert.True(World.Get("SignIn").activeInHierarchy);
+	}
+
+	[Fact]
+	public void NicknameDropsTabsAndNewlinesKeepsTwentyFourCharactersAndIsSavedOnLeaving()
+	{
+		string prefs = Path.GetTempFileName();
+		World.Fresh(prefs: prefs);
+		World.Load("GameSelect");
+		EngineHost.Type("Bo\tb\nby");
+		Assert.Equal("Bobby", PlayerRIO.me.Name);
+		EngineHost.Type(new string('z', 30));
+		Assert.Equal(24, PlayerRIO.me.Name.Length);
+		EngineHost.Type("Carol");
+		World.Tap("Tile");
+		Assert.Equal("Lobby", Application.loadedLevelName);
+
+		World.Fresh(prefs: prefs);
+		World.Load("GameSelect");
+		Assert.Equal("Carol", PlayerRIO.me.Name);
+	}
+
+	[Fact]
+	public void SignInTakesTheAccountNameAndSignOutShowsTheSignedOutButtons()
+	{
+		World.Fresh();
+		World.Load("GameSelect");
+		Environment.SetEnvironmentVariable("PLAY_GAMES_ACCOUNT", "ann.lee@example.com");
+		World.Tap("SignIn");
+		Assert.True(Social.localUser.authenticated);
+		Assert.Equal("ann.lee", PlayerRIO.me.Name);
+		Assert.Null(EngineHost.Find("SignIn", 0));
+		Assert.NotNull(EngineHost.Find("Achievements", 0));
+		World.Tap("SignOut");
+		Assert.False(Social.localUser.authenticated);
+		Assert.NotNull(EngineHost.Find("SignIn", 0));
+		Assert.Null(EngineHost.Find("Achievements", 0));
+	}
+
+	[Fact]
+	public void SignInWithoutAnAccountFailsAndChangesNothing()
+	{
+		World.Fresh();
+		World.Load("GameSelect");
+		World.Tap("SignIn");
+		Assert.False(Social.localUser.authenticated);
+		Assert.Equal("Rebel", PlayerRIO.me.Name);
+		Assert.NotNull(EngineHost.Find("SignIn", 0));
+		Assert.Null(EngineHost.Find("SignOut", 0));
+	}
+
+	[Fact]
+	public void AchievementsButtonShowsTheAchievements()
+	{
+		World.Fresh(account: "ann@example.com");
+		World.Load("GameSelect");
+		Social.ReportProgress("ACHIEVEMENT_ID_PLACEHOLDER_2", 100, ok => Assert.True(ok));
+		string output = World.Output(() => World.Tap("Achievements"));
+		Assert.Contains("achievements of ann@example.com", output);
+		Assert.Contains("id=ACHIEVEMENT_ID_PLACEHOLDER_2", output);
+	}
+
+	[Fact]
+	public void MusicAndSoundButtonsToggleGreyOutAndAreRemembered()
+	{
+		string prefs = Path.GetTempFileName();
+		World.Fresh(prefs: prefs);
+		World.Load("GameSelect");
+		World.Tap("Music");
+		Assert.Equal(0, GameMusic.MusicOn);
+		Assert.False(World.Get("GameMusic").GetComponent<AudioSource>().isPlaying);
+		Assert.Equal(0.65f, World.Get("Music").GetComponent<SpriteRenderer>().color.r, 3);
+		World.Tap("Sound");
+		World.Tap("Sound");
+		Assert.Equal(1, GameMusic.SoundOn);
+		Assert.Equal(1f, World.Get("Sound").GetComponent<SpriteRenderer>().color.r, 3);
+
+		World.Fresh(prefs: prefs);
+		World.Load("GameSelect");
+		Assert.Equal(0, GameMusic.MusicOn);
+		Assert.Equal(1, GameMusic.SoundOn);
+	}
+
+	[Fact]
+	public void MoreGamesOpensTheStoreAddress()
+	{
+		World.Fresh();
+		World.Load("GameSelect");
+		string output = World.Output(() => World.Tap("MoreGames"));
+		Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.samplegames.app", output);
+	}
+
+	[Fact]
+	public void TappingTheGameTileOpensThatGamesLobby()
+	{
+		World.Fresh();
+		World.Load("GameSelect");
+		World.Tap("Tile");
+		World.Run(0.1f);
+		Assert.Equal("Lobby", Application.loadedLevelName);
+		Assert.Equal(1, LobbyList.gameId);
+		Assert.Equal(3, World.Find<LobbyList>().playerList.Count);
+	}
+}
