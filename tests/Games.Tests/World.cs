@@ -92,7 +92,7 @@ public static class World
 public static class Server
 {
 	static string address;
-	static readonly HttpClient http = new HttpClient();
+	static readonly HttpClient http = new HttpClient(new HttpClientHandler { UseProxy = false });
 
 	public static string Address
 	{

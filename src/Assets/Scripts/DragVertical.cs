@@ -38,16 +38,17 @@ public class DragVertical : MonoBehaviour {
 
 	public bool IsInView (Vector3 point) {
 		Camera cam = Camera.main;
-		return point.y <= cam.transform.position.y + cam.orthographicSize - 0.5f &&
-			point.y >= cam.transform.position.y - cam.orthographicSize + 0.5f;
+		return point.y <= cam.transform.position.y + cam.orthographicSize &&
+			point.y >= cam.transform.position.y - cam.orthographicSize;
 	}
 
+	// scrolls so that the point shows with half a row around it
 	public void MoveToView (Vector3 point) {
-		if (IsInView (point))
-			return;
 		Camera cam = Camera.main;
 		float top = cam.transform.position.y + cam.orthographicSize - 0.5f;
 		float bottom = cam.transform.position.y - cam.orthographicSize + 0.5f;
+		if (point.y <= top && point.y >= bottom)
+			return;
 		float shift = point.y > top ? top - point.y : bottom - point.y;
 		AlignPosition (new Vector3 (transform.position.x, transform.position.y + shift, transform.position.z));
 	}
