@@ -204,6 +204,7 @@ public class LeaderboardMain : DragVertical
         if (!string.IsNullOrEmpty(www.error))
         {
             offlineFlag = true;
+            updateReady = true;
             Debug.Log(www.error);
         }
         else
