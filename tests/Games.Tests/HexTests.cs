@@ -46,10 +46,10 @@ public class HexTests
 		C computer = HexPiece.OpposingColor(game.MyColor);
 		if (game.CurrentColor == game.MyColor)
 		{
-			Play.Tap(game._board[1, 4]);
+			Play.Tap(game._board[5, 5]);
 			World.Run(2.5f);
-			Assert.Equal(computer, game._board[4, 1].Color);
-			Assert.Equal(C.None, game._board[1, 4].Color);
+			Assert.Equal(computer, game._board[5, 5].Color);
+			Assert.Equal(game.MyColor, game.CurrentColor);
 			Play.Tap(game._board[7, 7]);
 			World.Run(2.5f);
 			Assert.Equal(2, game._board.Cast<HexPiece>().Count(p => p.Color == computer));

@@ -113,3 +113,24 @@ public class TicTacToeTests
 		Assert.Equal(C.Black, game.board[1, 1].Color);
 	}
 }
+
+public class TicTacToeComputerTests
+{
+	[Fact]
+	public void TheComputerSentToAFullSubBoardPlaysAnywhere()
+	{
+		World.Fresh(0);
+		PlayerRIO.me.Id = "A-me";
+		PlayerRIO.opponent = PlayerRIO.CreateAI(PlayerRIO.AiDifficultyLevel.Medium);
+		World.Load("TicTacToe");
+		TTTGame game = World.Find<TTTGame>();
+		Assert.Equal(C.Black, game.MyColor);
+		C[] drawn = { C.Black, C.White, C.Black, C.Black, C.White, C.White, C.White, C.Black, C.Black };
+		for (int i = 0; i < 9; i++) game.board[0, 0].subBoard[i / 3, i % 3].Color = drawn[i];
+		Assert.Equal(C.Grey, game.board[0, 0].Color);
+		Play.Tap(game.board[1, 1].subBoard[0, 0]);
+		World.Run(2);
+		Assert.Equal(5, game.board.Cast<TTTSubBoard>().SelectMany(s => s.subBoard.Cast<TTTPiece>()).Count(p => p.Color == C.White));
+		Assert.Equal(C.Black, game.CurrentColor);
+	}
+}

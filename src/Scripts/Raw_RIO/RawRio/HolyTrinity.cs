@@ -159,6 +159,7 @@ namespace Assets.Games.TicTacToe.Ai
                 piece.SubBoard = subBoard;
                 subBoard.Pieces[piece.Row, piece.Col] = piece;
             }
+            subBoard.CheckFull();
             
             return subBoard;
         }
