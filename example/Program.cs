@@ -16,6 +16,7 @@ public static class Program
 	public static void Main(string[] args)
 	{
 		string prefs = "player.prefs", scene = "Lobby", game = null;
+		LobbyList.gameId = -1;
 		var rest = args.ToList();
 		int at = rest.IndexOf("--prefs");
 		if (at >= 0 && at + 1 < rest.Count) { prefs = rest[at + 1]; rest.RemoveRange(at, 2); }
@@ -24,7 +25,9 @@ public static class Program
 		EngineHost.UsePrefs(prefs);
 		Scenes.Register();
 		Console.WriteLine(Help);
-		Load(scene, game);
+		// the app always starts at its first scene, which goes on to the menu; then to the scene asked for
+		Load("Lobby", null);
+		if (scene != "Lobby" || game != null) Load(scene, game);
 
 		var lines = new BlockingCollection<string>();
 		new Thread(() => { string line; while ((line = Console.ReadLine()) != null) lines.Add(line); lines.CompleteAdding(); }) { IsBackground = true }.Start();

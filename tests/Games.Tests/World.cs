@@ -21,7 +21,9 @@ public static class World
 	{
 		EngineHost.Reset();
 		if (!registered) { Scenes.Register(); registered = true; }
-		EngineHost.UsePrefs(prefs ?? Path.GetTempFileName());
+		string own = Path.Combine(Path.GetTempPath(), "games-tests-" + Environment.ProcessId + ".prefs");
+		if (prefs == null) File.Delete(own);
+		EngineHost.UsePrefs(prefs ?? own);
 		Environment.SetEnvironmentVariable("http_proxy", online ? Server.Address : Offline);
 		Environment.SetEnvironmentVariable("PLAY_GAMES_ACCOUNT", account);
 		PlayerRIO.me = new PlayerRIO { Name = "Rebel", Flag = "00", Id = Guid.NewGuid().ToString() };
