@@ -68,8 +68,7 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public Vector3 worldVelocity;
-		public int emitted;
-		public void Emit(int count) { emitted += count; }
+		public void Emit(int count) { }
 	}
 
 	public class LineRenderer : Renderer

@@ -132,7 +132,12 @@ namespace UnityEngine
 			var c = (Component)Activator.CreateInstance(type);
 			c.go = this;
 			components.Add(c);
-			if (c is MonoBehaviour && !EngineHost.building && activeInHierarchy) EngineHost.Awaken(this);
+			if (c is MonoBehaviour mb && !EngineHost.building && activeInHierarchy)
+			{
+				mb.awoken = true;
+				EngineHost.Call(mb, "Awake", null);
+				EngineHost.Call(mb, "OnEnable", null);
+			}
 			return c;
 		}
 

@@ -49,7 +49,6 @@ namespace UnityEngine
 
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return values.TryGetValue(key, out string v) ? v : defaultValue; }
-		public static int GetInt(string key) { return GetInt(key, 0); }
 
 		public static int GetInt(string key, int defaultValue)
 		{
@@ -80,7 +79,7 @@ namespace UnityEngine
 		}
 	}
 
-	public enum KeyCode { None, Escape, Menu, UpArrow, DownArrow, Return }
+	public enum KeyCode { None, Escape, Menu, UpArrow, DownArrow }
 
 	public static class Input
 	{
