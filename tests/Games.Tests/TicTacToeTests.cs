@@ -5,12 +5,12 @@ using C = TTTPiece.PieceColor;
 
 public class TicTacToeTests
 {
-	// X takes the top row of sub-boards, the last piece by a move.
-	public static void XWins(TTTGame game)
+	// X (or O) takes the top row of sub-boards, the last piece by a move.
+	public static void XWins(TTTGame game, C winner = C.Black)
 	{
-		game.CurrentColor = C.Black;
-		for (int i = 0; i < 8; i++) game.board[0, i / 3].subBoard[0, i % 3].Color = C.Black;
-		game.MakeMove(C.Black, 0, 2, 0, 2);
+		game.CurrentColor = winner;
+		for (int i = 0; i < 8; i++) game.board[0, i / 3].subBoard[0, i % 3].Color = winner;
+		game.MakeMove(winner, 0, 2, 0, 2);
 	}
 
 	[Fact]
@@ -37,6 +37,16 @@ public class TicTacToeTests
 		Assert.False(game.GameOn);
 		Assert.Equal("Grow", game.transform.GetChild(5).GetComponent<Animator>().state);
 		Assert.True(game.again11.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void NoPieceIsPlacedAfterTheGameEnded()
+	{
+		TTTGame game = Play.Start<TTTGame>("TicTacToe", 0);
+		XWins(game, C.White);
+		World.Run(0.1f);
+		Play.Tap(game.board[1, 1].subBoard[1, 1]);
+		Assert.Equal(C.None, game.board[1, 1].subBoard[1, 1].Color);
 	}
 
 	// Sub-boards left B W B / B W W / W B ?, the last one one move from full.

@@ -501,7 +501,7 @@ public class TTTGame : Game
 
 	public bool IsMyTurn()
 	{
-		return ((GameOn && PlayerRIO.opponent == null)|| CurrentColor == MyColor);
+		return GameOn && (PlayerRIO.opponent == null || CurrentColor == MyColor);
 	}
 
 	public void OnPieceClicked(int brow, int bcol, int row, int col)
