@@ -8,12 +8,7 @@ using Xunit;
 
 public class CloudSaveTests
 {
-	static string Packed(int wins, int points = 50)
-	{
-		var p = new PlayerRIO { Id = "any", Name = "any", Flag = "00", StatWins = wins };
-		for (int i = 0; i < PlayerRIO.HistoryLen; i++) p.History[i] = points;
-		return p.Pack();
-	}
+	static string Packed(int wins) { return World.Packed("any", "any", 50, wins); }
 
 	static string Account() { return "cara-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com"; }
 

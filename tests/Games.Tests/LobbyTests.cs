@@ -5,18 +5,11 @@ using Xunit;
 
 public class LobbyTests
 {
-	public static string Packed(string id, string name, int points)
-	{
-		var p = new PlayerRIO { Id = id, Name = name, Flag = "00" };
-		for (int i = 0; i < PlayerRIO.HistoryLen; i++) p.History[i] = points;
-		return p.Pack();
-	}
-
 	// Another player, entering the room as the game's own client would.
 	public static string Enter(string room, string name, int points)
 	{
 		string id = name + "-" + Guid.NewGuid();
-		Server.Call("RioEnterRoom", "room=" + room + "&myId=" + Uri.EscapeDataString(id) + "&myData=" + Uri.EscapeDataString(Packed(id, name, points)));
+		Server.Call("RioEnterRoom", "room=" + room + "&myId=" + Uri.EscapeDataString(id) + "&myData=" + Uri.EscapeDataString(World.Packed(id, name, points)));
 		return id;
 	}
 

@@ -5,20 +5,13 @@ using Xunit;
 
 public class MenuTests
 {
-	static string Packed(string id, int points, int wins = 0)
-	{
-		var p = new PlayerRIO { Id = id, Name = "x", Flag = "00", StatWins = wins };
-		for (int i = 0; i < PlayerRIO.HistoryLen; i++) p.History[i] = points;
-		return p.Pack();
-	}
-
 	[Fact]
 	public void StartShowsTheSplashThenTheMenuWithWhatPlayerPrefsHold()
 	{
 		World.Fresh();
 		PlayerPrefs.SetString("UserName", "Ann");
 		PlayerPrefs.SetString("UserId", "id-ann");
-		PlayerPrefs.SetString("Game1", Packed("id-ann", 150));
+		PlayerPrefs.SetString("Game1", World.Packed("id-ann", "x", 150));
 		EngineHost.LoadScene("Lobby");
 		GameObject splash = World.Find<LobbyList>().SplashScreen;
 		string output = World.Output(() => World.Run(0.2f));

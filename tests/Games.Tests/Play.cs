@@ -17,7 +17,7 @@ public static class Play
 	// An online opponent; with me as "z…" and even points in all, I am Picus, the white side.
 	public static PlayerRIO Bob(bool meWhite = true)
 	{
-		PlayerRIO bob = PlayerRIO.Unpack(LobbyTests.Packed("b-" + Guid.NewGuid(), "Bob", meWhite ? 300 : 301));
+		PlayerRIO bob = PlayerRIO.Unpack(World.Packed("b-" + Guid.NewGuid(), "Bob", meWhite ? 300 : 301));
 		return bob;
 	}
 

@@ -77,6 +77,14 @@ public static class World
 		return true;
 	}
 
+	// A player's data packed as the game keeps it.
+	public static string Packed(string id, string name, int points, int wins = 0)
+	{
+		var p = new PlayerRIO { Id = id, Name = name, Flag = "00", StatWins = wins };
+		for (int i = 0; i < PlayerRIO.HistoryLen; i++) p.History[i] = points;
+		return p.Pack();
+	}
+
 	public static string Text(string name, int index = 0) { return Get(name, index).GetComponent<TextMesh>().text; }
 
 	public static string Output(Action action)
