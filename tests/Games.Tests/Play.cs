@@ -17,8 +17,7 @@ public static class Play
 	// An online opponent; with me as "z…" and even points in all, I am Picus, the white side.
 	public static PlayerRIO Bob(bool meWhite = true)
 	{
-		PlayerRIO bob = PlayerRIO.Unpack(World.Packed("b-" + Guid.NewGuid(), "Bob", meWhite ? 300 : 301));
-		return bob;
+		return PlayerRIO.Unpack(World.Packed("b-" + Guid.NewGuid(), "Bob", meWhite ? 300 : 301));
 	}
 
 	public static T Online<T>(string scene, int gameId, PlayerRIO bob) where T : Game
