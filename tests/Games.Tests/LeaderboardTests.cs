@@ -33,10 +33,9 @@ public class LeaderboardTests
 		Assert.Equal("P10", Row(Rows()[0])[1]);
 		World.Tap("Crown");
 		Assert.True(World.Until(() => Row(Rows()[0])[0] == "1."));
+		Assert.False(World.Find<LeaderboardMain>().IsInView(Rows().Single(Marked).transform.position));
 		World.Tap("Center");
-		Assert.True(World.Until(() => Rows().Any(Marked)));
-		World.Run(1);
-		Assert.True(World.Find<LeaderboardMain>().IsInView(Rows().Single(Marked).transform.position));
+		Assert.True(World.Until(() => World.Find<LeaderboardMain>().IsInView(Rows().Single(Marked).transform.position)));
 	}
 
 	[Fact]

@@ -122,7 +122,7 @@ public class LobbyTests
 		World.Tap("InviteCard", 0, 2, 0);
 		Assert.True(World.Until(() => Application.loadedLevelName == "Reversi"));
 		Assert.Equal(bob, PlayerRIO.opponent.Id);
-		Assert.True(World.Until(() => Server.Call("RioGetUpdates", "myId=" + bob).Contains("ACTION:" + PlayerRIO.me.Id), 5));
+		Assert.True(Play.Received(bob, "ACTION:" + PlayerRIO.me.Id));
 	}
 
 	[Fact]
@@ -142,7 +142,7 @@ public class LobbyTests
 
 		TapInviteIcon(Row(lobby, bob));
 		Assert.Equal(PlayerRow.PlayerStatus.Invited, Row(lobby, bob).Status);
-		Assert.True(World.Until(() => Server.Call("RioGetUpdates", "myId=" + bob).Contains("INVITE:" + PlayerRIO.me.Id), 5));
+		Assert.True(Play.Received(bob, "INVITE:" + PlayerRIO.me.Id));
 
 		Server.Send(PlayerRIO.me.Id, "INVITE:" + dan);
 		Assert.True(World.Until(() => lobby.invites.inviteSet.Contains(dan)));
@@ -168,9 +168,10 @@ public class LobbyTests
 		World.Fresh(3, true);
 		string bob = Enter("RioHex", "Bob", 1);
 		World.Load("Lobby");
+		Assert.True(Play.Received(bob, "ENTER:" + PlayerRIO.me.Id));
 		EngineHost.Key(KeyCode.Escape);
 		Assert.Equal("GameSelect", Application.loadedLevelName);
-		Assert.True(World.Until(() => Server.Call("RioGetUpdates", "myId=" + bob).Contains("EXIT:" + PlayerRIO.me.Id), 5));
+		Assert.True(Play.Received(bob, "EXIT:" + PlayerRIO.me.Id));
 		Lobby(2);
 		World.Tap("Back");
 		Assert.Equal("GameSelect", Application.loadedLevelName);

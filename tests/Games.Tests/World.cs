@@ -125,6 +125,11 @@ public static class Server
 		listener.Stop();
 		var process = Process.Start(new ProcessStartInfo("dotnet", "\"" + dll + "\" --urls http://127.0.0.1:" + port)
 			{ UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+		// its log is read away, so that a full pipe never stops it
+		process.OutputDataReceived += (s, e) => { };
+		process.ErrorDataReceived += (s, e) => { };
+		process.BeginOutputReadLine();
+		process.BeginErrorReadLine();
 		AppDomain.CurrentDomain.ProcessExit += (s, e) => { try { process.Kill(); } catch (Exception) { } };
 		for (int i = 0; i < 200; i++)
 		{
