@@ -29,7 +29,7 @@ public static class Screen
 				s.AppendLine("  " + go.name + ": " + text.text);
 		}
 		foreach (string sign in new[] { "Splash", "OfflineSign", "ExitConfirm", "NoMoveWindow", "TrophyMe", "TrophyOpponent" })
-			if (all.Any(go => go.name == sign)) s.AppendLine("  [" + sign + " shown]");
+			if (all.Any(go => go.name == sign && !Shrunk(go))) s.AppendLine("  [" + sign + " shown]");
 		var taps = all.Where(go => EngineHost.MouseTarget(go) == go && !Listed.Contains(go.name) && !Cells.Contains(go.name)).GroupBy(go => go.name);
 		s.AppendLine("Tap: " + string.Join(", ", taps.Select(g => g.Key + (g.Count() > 1 ? " 0-" + (g.Count() - 1) : "") + (Shrunk(g.First()) ? " (shrunk)" : ""))));
 		return s.ToString();

@@ -35,7 +35,6 @@ public class RevNoMove : MonoBehaviour {
 	private void OnMouseUp()
 	{
 		transform.parent.GetComponent<Animator>().Play("Shrink");
-		StartCoroutine(WaitDeactivate());
 		if (PlayerRIO.opponent != null && PlayerRIO.opponent.IsAI && board.CurrentColor != board.MyColor) {
 			StartCoroutine(MakeAiMove());
 		}
