@@ -55,7 +55,9 @@ namespace GooglePlayGames.Android
 		string account;
 		readonly Dictionary<int, int> versionsSeen = new Dictionary<int, int>();
 		readonly Dictionary<string, long> scores = new Dictionary<string, long>();
-		readonly Dictionary<string, Achievement> achievements = new Dictionary<string, Achievement>();
+		// The game's achievements, as the Play Console defines them.
+		static readonly string[] Defined = { "ACHIEVEMENT_ID_PLACEHOLDER_1", "ACHIEVEMENT_ID_PLACEHOLDER_2",
+			"ACHIEVEMENT_ID_PLACEHOLDER_3", "ACHIEVEMENT_ID_PLACEHOLDER_4", "ACHIEVEMENT_ID_PLACEHOLDER_5" };
 
 		public void Authenticate(Action<bool> callback, bool silent)
 		{
@@ -105,9 +107,9 @@ namespace GooglePlayGames.Android
 
 		public void UnlockAchievement(string achievementId, Action<bool> callback)
 		{
-			if (account != null)
+			if (account != null && !Unlocked().Contains(achievementId))
 			{
-				achievements[achievementId] = new Achievement { Id = achievementId, IsUnlocked = true, IsRevealed = true };
+				File.AppendAllLines(AccountFile("achievements"), new[] { achievementId });
 				Logger.d("achievement unlocked: " + achievementId);
 			}
 			callback(account != null);
@@ -115,17 +117,28 @@ namespace GooglePlayGames.Android
 
 		public void LoadAchievements(Action<Achievement[]> callback)
 		{
-			callback(account == null ? new Achievement[0] : achievements.Values.ToArray());
+			callback(account == null ? new Achievement[0] : Achievements());
 		}
 
 		public void ShowAchievementsUI()
 		{
 			if (account == null) { Logger.d("achievements: not signed in"); return; }
-			Logger.d("achievements of " + account + ": " + (achievements.Count == 0 ? "none yet" : ""));
-			foreach (Achievement a in achievements.Values) Logger.d("  " + a);
+			Logger.d("achievements of " + account + ":");
+			foreach (Achievement a in Achievements()) Logger.d("  " + a);
 		}
 
-		string CloudFile() { return Path.Combine(Path.GetTempPath(), "playgames-cloud-" + (uint)Stable(account) + ".txt"); }
+		// Every achievement the game defines, unlocked or not, for the signed-in account.
+		Achievement[] Achievements()
+		{
+			string[] unlocked = Unlocked();
+			return Defined.Select(id => new Achievement { Id = id, IsUnlocked = unlocked.Contains(id), IsRevealed = true }).ToArray();
+		}
+
+		string[] Unlocked() { return File.Exists(AccountFile("achievements")) ? File.ReadAllLines(AccountFile("achievements")) : new string[0]; }
+
+		string CloudFile() { return AccountFile("cloud"); }
+
+		string AccountFile(string kind) { return Path.Combine(Path.GetTempPath(), "playgames-" + kind + "-" + (uint)Stable(account) + ".txt"); }
 
 		Dictionary<int, (int, byte[])> ReadCloud()
 		{

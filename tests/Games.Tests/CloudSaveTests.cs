@@ -10,7 +10,7 @@ public class CloudSaveTests
 {
 	static string Packed(int wins) { return World.Packed("any", "any", 50, wins); }
 
-	static string Account() { return "cara-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com"; }
+	public static string Account() { return "cara-" + Guid.NewGuid().ToString("N").Substring(0, 8) + "@example.com"; }
 
 	// The same account on another device.
 	class Device : OnStateLoadedListener

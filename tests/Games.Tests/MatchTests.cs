@@ -147,17 +147,30 @@ public class MatchTests
 	}
 
 	[Fact]
-	public void WinningWhileSignedInReportsTheGamesAchievementAndTheFifth()
+	public void AFirstWinUnlocksThatGamesAchievementAndTheWinCompletingTheFourUnlocksTheFifth()
 	{
-		World.Fresh(0, account: "ann@example.com");
+		string[] ids = Enumerable.Range(1, 5).Select(i => "ACHIEVEMENT_ID_PLACEHOLDER_" + i).ToArray();
+		Assert.Equal(new[] { ids[0] }, UnlockedAfterWinningTicTacToe());
+		Assert.Equal(ids, UnlockedAfterWinningTicTacToe(ids[1], ids[2], ids[3]));
+	}
+
+	// A fresh account that won the other games before a restart wins at tic-tac-toe.
+	static string[] UnlockedAfterWinningTicTacToe(params string[] wonBefore)
+	{
+		string account = CloudSaveTests.Account();
+		World.Fresh(0, account: account);
+		World.Load("GameSelect");
+		foreach (string id in wonBefore) Social.ReportProgress(id, 100, ok => Assert.True(ok));
+		World.Fresh(0, account: account);
 		World.Load("GameSelect");
 		PlayerRIO.opponent = PlayerRIO.CreateAI(PlayerRIO.AiDifficultyLevel.Easy);
 		World.Load("TicTacToe");
 		TTTGame game = World.Find<TTTGame>();
 		game.MyColor = TTTPiece.PieceColor.Black;
 		TicTacToeTests.XWins(game);
-		IAchievement[] unlocked = null;
-		Social.LoadAchievements(a => unlocked = a);
-		Assert.Equal(new[] { "ACHIEVEMENT_ID_PLACEHOLDER_1", "ACHIEVEMENT_ID_PLACEHOLDER_5" }, unlocked.Select(a => a.id));
+		IAchievement[] all = null;
+		Social.LoadAchievements(a => all = a);
+		Assert.Equal(5, all.Length);
+		return all.Where(a => a.completed).Select(a => a.id).ToArray();
 	}
 }

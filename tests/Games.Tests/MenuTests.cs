@@ -77,12 +77,14 @@ public class MenuTests
 	[Fact]
 	public void AchievementsButtonShowsTheAchievements()
 	{
-		World.Fresh(account: "ann@example.com");
+		string account = CloudSaveTests.Account();
+		World.Fresh(account: account);
 		World.Load("GameSelect");
 		Social.ReportProgress("ACHIEVEMENT_ID_PLACEHOLDER_2", 100, ok => Assert.True(ok));
 		string output = World.Output(() => World.Tap("Achievements"));
-		Assert.Contains("achievements of ann@example.com", output);
-		Assert.Contains("id=ACHIEVEMENT_ID_PLACEHOLDER_2", output);
+		Assert.Contains("achievements of " + account, output);
+		Assert.Matches("id=ACHIEVEMENT_ID_PLACEHOLDER_2,.* unlocked=True", output);
+		Assert.Matches("id=ACHIEVEMENT_ID_PLACEHOLDER_5,.* unlocked=False", output);
 	}
 
 	[Fact]
