@@ -126,15 +126,22 @@ public class TicTacToeTests
 
 public class TicTacToeComputerTests
 {
-	[Fact]
-	public void TheComputerSentToAFullSubBoardPlaysAnywhere()
+	// I am black and move first.
+	static TTTGame AgainstTheComputer(PlayerRIO.AiDifficultyLevel level)
 	{
 		World.Fresh(0);
 		PlayerRIO.me.Id = "A-me";
-		PlayerRIO.opponent = PlayerRIO.CreateAI(PlayerRIO.AiDifficultyLevel.Medium);
+		PlayerRIO.opponent = PlayerRIO.CreateAI(level);
 		World.Load("TicTacToe");
 		TTTGame game = World.Find<TTTGame>();
 		Assert.Equal(C.Black, game.MyColor);
+		return game;
+	}
+
+	[Fact]
+	public void TheComputerSentToAFullSubBoardPlaysAnywhere()
+	{
+		TTTGame game = AgainstTheComputer(PlayerRIO.AiDifficultyLevel.Medium);
 		C[] drawn = { C.Black, C.White, C.Black, C.Black, C.White, C.White, C.White, C.Black, C.Black };
 		for (int i = 0; i < 9; i++) game.board[0, 0].subBoard[i / 3, i % 3].Color = drawn[i];
 		Assert.Equal(C.Grey, game.board[0, 0].Color);
@@ -142,5 +149,21 @@ public class TicTacToeComputerTests
 		World.Run(2);
 		Assert.Equal(5, game.board.Cast<TTTSubBoard>().SelectMany(s => s.subBoard.Cast<TTTPiece>()).Count(p => p.Color == C.White));
 		Assert.Equal(C.Black, game.CurrentColor);
+	}
+
+	// The computer holds the top-left sub-board, where my move sends it, and can win the top-middle one
+	// (a line, the top-right still open) or the middle-right one (no line): the top-middle is worth more
+	// even though winning it keeps fewer two-in-a-rows.
+	[Fact]
+	public void TheComputerWinsTheSubBoardThatMakesTwoInARowOnTheBigBoard()
+	{
+		TTTGame game = AgainstTheComputer(PlayerRIO.AiDifficultyLevel.Easy);
+		game.board[0, 0].Color = C.White;
+		game.board[0, 1].subBoard[0, 0].Color = game.board[0, 1].subBoard[0, 1].Color = game.board[0, 1].subBoard[1, 0].Color = C.White;
+		game.board[1, 2].subBoard[0, 0].Color = game.board[1, 2].subBoard[0, 1].Color = C.White;
+		Play.Tap(game.board[2, 0].subBoard[0, 0]);
+		World.Run(2);
+		Assert.Equal(C.White, game.board[0, 1].Color);
+		Assert.NotEqual(C.White, game.board[1, 2].Color);
 	}
 }

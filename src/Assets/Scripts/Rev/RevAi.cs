@@ -90,6 +90,11 @@ public class RevAi
         }
         int returnScore = Int32.MinValue;
         IRevPiece[] moves = board.GetPotentialMoves(currentColor).ToArray();
+        if (moves.Length == 0)
+        {
+            // No legal move: the turn passes to the other color
+            return MinMaxScore(board, RevPiece.OpposingColor(currentColor), depth + 1, maxDepth);
+        }
 
         foreach (IRevPiece move in moves)
         {

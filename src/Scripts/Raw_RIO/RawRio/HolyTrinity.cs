@@ -476,7 +476,7 @@ namespace Assets.Games.TicTacToe.Ai
             {
                 if (sb.Winner == type)
                 {
-                    ids.Add(sb.Row + (1 * (sb.Col + 1)));
+                    ids.Add(sb.Score);
                 }
             }
 
