@@ -22,7 +22,7 @@ public abstract class Game : MonoBehaviour
 
 	public SendInvite bottle;
 
-	protected bool opponenPresent = true;
+	protected bool opponentPresent = true;
 
 	public GameObject ExitConfirmWindow;
 
@@ -38,26 +38,26 @@ public abstract class Game : MonoBehaviour
 		get { return iAmPicusWhite; }
 		set {
 			iAmPicusWhite = value;
-			float temp = Picus.transform.position.x; // assumes Kosmo is on the other side
-			if (temp < 0)
-				temp = -temp;
-			float localScaleX = Picus.transform.localScale.x;
-			if (localScaleX > 0)
-				localScaleX = -localScaleX;
-			float localScaleX2 = Kosmo.transform.localScale.x;
-			if (localScaleX2 < 0)
-				localScaleX2 = -localScaleX2;
+			float sideX = Picus.transform.position.x; // assumes Kosmo is on the other side
+			if (sideX < 0)
+				sideX = -sideX;
+			float picusScaleX = Picus.transform.localScale.x;
+			if (picusScaleX > 0)
+				picusScaleX = -picusScaleX;
+			float kosmoScaleX = Kosmo.transform.localScale.x;
+			if (kosmoScaleX < 0)
+				kosmoScaleX = -kosmoScaleX;
 					
 			if (iAmPicusWhite) {
-				Picus.transform.position = new Vector3(temp, Picus.transform.position.y, Picus.transform.position.z);
-				Picus.transform.localScale = new Vector3(localScaleX, Picus.transform.localScale.y,  Picus.transform.localScale.z);
-				Kosmo.transform.position = new Vector3(-temp, Kosmo.transform.position.y, Kosmo.transform.position.z);
-				Kosmo.transform.localScale = new Vector3(localScaleX2, Kosmo.transform.localScale.y, Kosmo.transform.localScale.z);
+				Picus.transform.position = new Vector3(sideX, Picus.transform.position.y, Picus.transform.position.z);
+				Picus.transform.localScale = new Vector3(picusScaleX, Picus.transform.localScale.y,  Picus.transform.localScale.z);
+				Kosmo.transform.position = new Vector3(-sideX, Kosmo.transform.position.y, Kosmo.transform.position.z);
+				Kosmo.transform.localScale = new Vector3(kosmoScaleX, Kosmo.transform.localScale.y, Kosmo.transform.localScale.z);
 			} else {
-				Picus.transform.position = new Vector3(-temp, Picus.transform.position.y, Picus.transform.position.z);
-				Picus.transform.localScale = new Vector3(-localScaleX, Picus.transform.localScale.y,  Picus.transform.localScale.z);
-				Kosmo.transform.position = new Vector3(temp, Kosmo.transform.position.y, Kosmo.transform.position.z);
-				Kosmo.transform.localScale = new Vector3(-localScaleX2, Kosmo.transform.localScale.y, Kosmo.transform.localScale.z);
+				Picus.transform.position = new Vector3(-sideX, Picus.transform.position.y, Picus.transform.position.z);
+				Picus.transform.localScale = new Vector3(-picusScaleX, Picus.transform.localScale.y,  Picus.transform.localScale.z);
+				Kosmo.transform.position = new Vector3(sideX, Kosmo.transform.position.y, Kosmo.transform.position.z);
+				Kosmo.transform.localScale = new Vector3(-kosmoScaleX, Kosmo.transform.localScale.y, Kosmo.transform.localScale.z);
 			}
 		}
 	}
@@ -94,15 +94,15 @@ public abstract class Game : MonoBehaviour
 			IAmPicusWhite = true;
 		} else {
 			UpdatePlayerInfo();
-			bool temp = Hash();
+			bool hash = Hash();
 			if (PlayerRIO.me.Id.CompareTo(PlayerRIO.opponent.Id) > 0) {
-				if (temp) {
+				if (hash) {
 					IAmPicusWhite = true;
 				} else {
 					IAmPicusWhite = false;
 				}
 			} else {
-				if (temp) {
+				if (hash) {
 					IAmPicusWhite = false;
 				} else {
 					IAmPicusWhite = true;
@@ -194,8 +194,8 @@ public abstract class Game : MonoBehaviour
 		name.text = PlayerRIO.me.Name;
 		name.transform.localScale = 0.1f*Vector3.one;
 		if (name.renderer.bounds.size.x > 3) {
-			float temp = 0.3f/name.renderer.bounds.size.x;
-			name.transform.localScale = new Vector3(temp, temp, temp); 
+			float scale = 0.3f/name.renderer.bounds.size.x;
+			name.transform.localScale = new Vector3(scale, scale, scale); 
 		}
 		score.text = PlayerRIO.me.Points.ToString() + "★";
 		score.color = name.color = PlayerRIO.me.Color*0.75f;
@@ -207,8 +207,8 @@ public abstract class Game : MonoBehaviour
 		nameO.text = PlayerRIO.opponent.Name;
 		nameO.transform.localScale = 0.1f*Vector3.one;
 		if (nameO.renderer.bounds.size.x > 3) {
-			float temp = 0.3f/nameO.renderer.bounds.size.x;
-			nameO.transform.localScale = new Vector3(temp, temp, temp); 
+			float scale = 0.3f/nameO.renderer.bounds.size.x;
+			nameO.transform.localScale = new Vector3(scale, scale, scale); 
 		}
 		scoreO.text = PlayerRIO.opponent.Points.ToString() + "★";
 		scoreO.color = nameO.color = PlayerRIO.opponent.Color*0.75f;
@@ -274,7 +274,7 @@ public abstract class Game : MonoBehaviour
 	
 	private void ExitGame (bool updatePoints)
 	{
-		if ( PlayerRIO.opponent != null && opponenPresent )
+		if ( PlayerRIO.opponent != null && opponentPresent )
 		{
 			if (GameOn) {
 				if (updatePoints)
@@ -374,19 +374,19 @@ public abstract class Game : MonoBehaviour
 				}
 
 				if (Social.localUser.authenticated) {
-					string[] achievmentCodes = {
+					string[] achievementCodes = {
 						"ACHIEVEMENT_ID_PLACEHOLDER_1",
 						"ACHIEVEMENT_ID_PLACEHOLDER_2",
 						"ACHIEVEMENT_ID_PLACEHOLDER_3",
 						"ACHIEVEMENT_ID_PLACEHOLDER_4"
 					};
-					Social.ReportProgress(achievmentCodes[LobbyList.gameId], 100.0f, (bool success) => {
+					Social.ReportProgress(achievementCodes[LobbyList.gameId], 100.0f, (bool success) => {
 						bool newbie = true;
 						if (success) {
 							Social.LoadAchievements((IAchievement[] achievements) => {
-								HashSet<string> hsh = new HashSet<string>(achievmentCodes);
+								HashSet<string> gameAchievements = new HashSet<string>(achievementCodes);
 								foreach (IAchievement ach in achievements) {
-									if (hsh.Contains(ach.id) && !ach.completed) {
+									if (gameAchievements.Contains(ach.id) && !ach.completed) {
 										newbie = false;
 									}
 								}

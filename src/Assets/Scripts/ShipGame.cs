@@ -124,7 +124,7 @@ public class ShipGame : Game {
 				} else if (lastUpdate == onlineHeader + ":GIVEUP") {
 					OpponentChicken();
 				} else if (lastUpdate == onlineHeader + ":EXIT") {
-					opponenPresent = false;
+					opponentPresent = false;
 					OpponentChicken();
 					OpponentExitUpdates();
 				} else if (lastUpdate.StartsWith(onlineHeader + ":READY")) {
@@ -152,7 +152,7 @@ public class ShipGame : Game {
 						bottle.transform.GetChild(0).GetChild(0).GetComponent<SpriteRenderer>().sprite = bottle.SpriteAccept;
 					}
 				} else if (lastUpdate == onlineHeader + ":EXIT") {
-					opponenPresent = false;
+					opponentPresent = false;
 					bottle.gameObject.SetActive(false);
 					OpponentExitUpdates();
 				}
@@ -304,7 +304,7 @@ public class ShipGame : Game {
 				trophyOpponent.transform.parent.position = new Vector3(trophyOpponent.transform.parent.position.x, 2.4f, trophyOpponent.transform.parent.position.z);
 			}
 
-			if (opponenPresent || isMyTurn) {
+			if (opponentPresent || isMyTurn) {
 				if ((IAmPicusWhite && iwon) || (!IAmPicusWhite && !iwon)) {
 					Picus.transform.GetChild(1).GetComponent<Animator>().Play("CannonOut");
 
@@ -321,7 +321,7 @@ public class ShipGame : Game {
 			
 			foreach (ShipShip ship in Ships[1]) {
 				ship.gameObject.SetActive(true);
-				if (opponenPresent && !ship.IsDestroyed()) {
+				if (opponentPresent && !ship.IsDestroyed()) {
 					ship.GetComponent<SpriteRenderer>().sprite = ship.Normal;
 				} else {
 					ship.GetComponent<SpriteRenderer>().sprite = ship.Sunk;
@@ -349,7 +349,7 @@ public class ShipGame : Game {
 		
 		MatchResult(iwon, chicken);
 		UpdatePlayerInfo();
-		if (opponenPresent) {
+		if (opponentPresent) {
 			ShowBottle();
 		}
 		StartCoroutine(WaitRevBoardSmaller(iwon));
@@ -357,7 +357,7 @@ public class ShipGame : Game {
 	
 	private IEnumerator WaitRevBoardSmaller(bool iWon) {
 		yield return new WaitForSeconds(1f);
-		if (opponenPresent) {
+		if (opponentPresent) {
 			if (iWon) {
 				BoardOpponent.GetComponent<Animator>().Play("RevBoardSmaller");
 			} else {

@@ -18,9 +18,6 @@ public class TTTGame : Game
 	public AudioSource SoundWhiteSmall;
 	public AudioSource SoundWhiteBig;
 
-	public TTTGame() : base() 
-	{}
-
 	public TTTSubBoard[,] board = new TTTSubBoard[3,3];
 	private TTTPiece.PieceColor currentColor;
 	public TTTPiece.PieceColor CurrentColor 
@@ -122,7 +119,7 @@ public class TTTGame : Game
 		if(serverUpdates.Count > 0)
 		{
 			// Baixar o buffer do servidor
-			string msg = (string)serverUpdates.Dequeue();
+			string msg = serverUpdates.Dequeue();
 
 			if(!gameOn)
 			{
@@ -141,7 +138,7 @@ public class TTTGame : Game
 				}
 				else if(msg == onlineHeader + ":EXIT")
 				{
-					opponenPresent = false;
+					opponentPresent = false;
 					OpponentExitUpdates();
 				}
 			}
@@ -160,7 +157,7 @@ public class TTTGame : Game
 				}
 				else if(msg == onlineHeader + ":EXIT")
 				{
-					opponenPresent = false;
+					opponentPresent = false;
 					GameOver(MyColor, false);
 					OpponentExitUpdates();
 				}
@@ -286,7 +283,7 @@ public class TTTGame : Game
 		else
 		{
 			UpdatePlayerInfo();
-			if(opponenPresent) ShowBottle();
+			if(opponentPresent) ShowBottle();
 		}
 
 		GetComponent<Animator>().Play("RevBoardSmaller");
@@ -380,7 +377,7 @@ public class TTTGame : Game
 		// Casos de empate:
 		else 
 		{
-			bool cond = false;
+			bool openBoardLeft = false;
 			int wcount = 0;
 			int bcount = 0;
 			foreach(TTTSubBoard b in board)
@@ -389,7 +386,7 @@ public class TTTGame : Game
 				{
 				case TTTPiece.PieceColor.None:
 				case TTTPiece.PieceColor.Inactive:
-					cond = true;
+					openBoardLeft = true;
 					break;
 				case TTTPiece.PieceColor.White:
 					wcount ++;
@@ -400,7 +397,7 @@ public class TTTGame : Game
 				}
 			}
 			
-			if(!cond)
+			if(!openBoardLeft)
 			{
 				if(wcount > bcount) GameOver(TTTPiece.PieceColor.White);
 				else if(bcount > wcount) GameOver(TTTPiece.PieceColor.Black);

@@ -198,19 +198,19 @@ public class TTTSubBoard : MonoBehaviour, TTTIColor
 			// Checa se já tem empate
 			else 
 			{
-				bool cond = false;
+				bool emptyLeft = false;
 				for(int r = 0; r < 3; r++)
 				{
 					for(int c = 0; c < 3; c++)
 					{
 						if(subBoard[r,c].Color == TTTPiece.PieceColor.None)
 						{
-							cond = true;
+							emptyLeft = true;
 						}
 					}
 				}
 				
-				if(!cond)
+				if(!emptyLeft)
 				{
 					Color = TTTPiece.PieceColor.Grey;
 				}

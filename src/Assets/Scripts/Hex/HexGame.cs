@@ -131,23 +131,23 @@ public class HexGame : Game
 	
 	private void HexInvert() {
 		// Locate the placed piece
-		int white = -1, black = -1;
+		int row = -1, col = -1;
 		
 		for ( int i = 0; i < BOARD_SIZE; i++ ) {
 			for ( int j = 0; j < BOARD_SIZE; j++ ) {
 				if ( _board[i, j].Color != HexPiece.PieceColor.None ) {
-					white = i;
-					black = j;
+					row = i;
+					col = j;
 				}
 			}
 		}
 		
 		// On the diagonal the piece changes color, elsewhere it is mirrored
-		if ( white == black ) { 
-			_board[white, black].Color = HexPiece.OpposingColor(_board[white, black].Color);
+		if ( row == col ) { 
+			_board[row, col].Color = HexPiece.OpposingColor(_board[row, col].Color);
 		} else {
-			_board[black, white].Color = HexPiece.OpposingColor(_board[white, black].Color);
-			_board[white, black].Color = HexPiece.PieceColor.None;
+			_board[col, row].Color = HexPiece.OpposingColor(_board[row, col].Color);
+			_board[row, col].Color = HexPiece.PieceColor.None;
 		}
 		
 		
@@ -170,7 +170,7 @@ public class HexGame : Game
 				} else if (message == onlineHeader + ":GIVEUP") {
 					GameOver(this.MyColor);
 				} else if (message == onlineHeader + ":EXIT") {
-					opponenPresent = false;
+					opponentPresent = false;
 					GameOver(this.MyColor);
 					this.OpponentExitUpdates();
 				} else if (message == onlineHeader + ":INVERT") {
@@ -198,7 +198,7 @@ public class HexGame : Game
 						bottle.transform.GetChild(0).GetChild(0).GetComponent<SpriteRenderer>().sprite = bottle.SpriteAccept;
 					}
 				}  else if ( message == onlineHeader + ":EXIT" ) {
-					opponenPresent = false;
+					opponentPresent = false;
 					this.OpponentExitUpdates();
 				}
 			}
@@ -284,7 +284,7 @@ public class HexGame : Game
 			// ONLINE PLAY
 			this.UpdatePlayerInfo();
 
-			if ( this.opponenPresent ) {
+			if ( this.opponentPresent ) {
 				this.ShowBottle();
 			}
 		}
@@ -464,7 +464,7 @@ public class HexGame : Game
 		}
 		
 		// Get a random shortest path
-		int offset = (int) (UnityEngine.Random.value * 11f - 0.0000001f);
+		int offset = (int) (UnityEngine.Random.value * BOARD_SIZE - 0.0000001f);
 	if ( IAmPicusWhite && color == HexPiece.PieceColor.White || !IAmPicusWhite && color == HexPiece.PieceColor.Black ) {
 		for ( int i = 0; i < BOARD_SIZE; i++ ) {
 			int newI = (i + offset) % BOARD_SIZE;

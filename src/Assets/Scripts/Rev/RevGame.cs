@@ -167,7 +167,7 @@ public class RevGame : Game {
                 } else if(message == onlineHeader + ":GIVEUP") { //opponent player gives up, he/she lost
 					GameOver(MyColor);
 				} else if(message == onlineHeader + ":EXIT") {
-                    opponenPresent = false;
+                    opponentPresent = false;
                     GameOver(MyColor);
                     OpponentExitUpdates();
 				} else if(message.StartsWith(onlineHeader + ":")) {
@@ -194,7 +194,7 @@ public class RevGame : Game {
 					else
 						bottle.transform.GetChild(0).GetChild(0).GetComponent<SpriteRenderer>().sprite = bottle.SpriteAccept;
                 } else if(message == onlineHeader + ":EXIT") {
-                    opponenPresent = false;
+                    opponentPresent = false;
                     OpponentExitUpdates();
 				}
 			}
@@ -265,7 +265,6 @@ public class RevGame : Game {
 	void GameOver(RevPiece.PieceColor winner, bool chicken = false)
 	{
         base.GameOver();
-		RevPiece.PieceColor w = winner;
 		int whiteCount = 0;
 		int blackCount = 0;
 
@@ -280,14 +279,14 @@ public class RevGame : Game {
 			}
 		}
 
-		if (w == RevPiece.PieceColor.None) {
+		if (winner == RevPiece.PieceColor.None) {
 			if (whiteCount > blackCount)
-				w = RevPiece.PieceColor.White;
+				winner = RevPiece.PieceColor.White;
 			if (blackCount > whiteCount)
-				w = RevPiece.PieceColor.Black;
+				winner = RevPiece.PieceColor.Black;
 		}
 
-		if (w == RevPiece.PieceColor.None) {
+		if (winner == RevPiece.PieceColor.None) {
 			//DRAW
 			if (CurrentColor == RevPiece.PieceColor.White) {
 				Kosmo.transform.GetChild(0).GetComponent<Animator>().Play("SmallerSlowBack");
@@ -301,10 +300,10 @@ public class RevGame : Game {
             }
 		} else {
             // WIN OR LOSS
-		    StartCoroutine(WaitSetColor(w, false));
-            OutroJingle(w == RevPiece.PieceColor.White);
+		    StartCoroutine(WaitSetColor(winner, false));
+            OutroJingle(winner == RevPiece.PieceColor.White);
 			defBackgroundAlphaTarget = 0;
-			if (w == RevPiece.PieceColor.White) {
+			if (winner == RevPiece.PieceColor.White) {
                 StartCoroutine(WaitKosmoPicusAnimation("kosmo-sad", "picus-happy"));
                 BackgroundSky.SetActive(true);
                 BackgroundFlames.SetActive(false);
@@ -314,7 +313,7 @@ public class RevGame : Game {
                 BackgroundFlames.SetActive(true);
             }
            
-            MatchResult(MyColor == w, chicken);
+            MatchResult(MyColor == winner, chicken);
         }
         
 		if (PlayerRIO.opponent == null) {
@@ -323,7 +322,7 @@ public class RevGame : Game {
         }
         else {
             UpdatePlayerInfo();
-			if(opponenPresent)
+			if(opponentPresent)
 				ShowBottle();
 		}
 
