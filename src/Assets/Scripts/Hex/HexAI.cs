@@ -17,16 +17,16 @@ public static class HexAI
 			return null;
 		}
 		
-		int[,] ratings = new int[11, 11];
+		int[,] ratings = new int[HexGame.BOARD_SIZE, HexGame.BOARD_SIZE];
 		
 		
-		HexPiece.HexStruct[,] test = game.CopyBoard();
+		HexPiece.HexStruct[,] playout = game.CopyBoard();
 		
 		List<HexPiece.HexStruct> available = new List<HexPiece.HexStruct>();
-		for (int i = 0; i < 11; i++) {
-			for (int j = 0; j < 11; j++) {
-				if (test[i, j].Color == HexPiece.PieceColor.None) {
-					available.Add(test[i, j]);
+		for (int i = 0; i < HexGame.BOARD_SIZE; i++) {
+			for (int j = 0; j < HexGame.BOARD_SIZE; j++) {
+				if (playout[i, j].Color == HexPiece.PieceColor.None) {
+					available.Add(playout[i, j]);
 				}
 			}	
 		}
@@ -41,7 +41,7 @@ public static class HexAI
 			while (count > 0) {
 				int pick = (int)(Random.value * count - 0.0000001f);
 				
-				test[empty[pick].Row, empty[pick].Col].Color = color;
+				playout[empty[pick].Row, empty[pick].Col].Color = color;
 				
 				if (count > 0) empty[pick] = empty[count - 1];
 				count--;
@@ -50,17 +50,17 @@ public static class HexAI
 				
 			}
 			
-			if (game.IsGameOver(game.CurrentColor, test).Count > 0) { // actual victory 
-				for (int row = 0; row < 11; row++) {
-					for (int j = 0; j < 11; j++) {
-						if (test[row, j].Color == game.CurrentColor)
+			if (game.IsGameOver(game.CurrentColor, playout).Count > 0) { // actual victory 
+				for (int row = 0; row < HexGame.BOARD_SIZE; row++) {
+					for (int j = 0; j < HexGame.BOARD_SIZE; j++) {
+						if (playout[row, j].Color == game.CurrentColor)
 							ratings[row, j] += 1;
 					}	
 				}
 			}
 		}
-		for (int i = 0; i < 11; i++) {
-			for (int j = 0; j < 11; j++) {
+		for (int i = 0; i < HexGame.BOARD_SIZE; i++) {
+			for (int j = 0; j < HexGame.BOARD_SIZE; j++) {
 				if (game._board[i, j].Color == HexPiece.PieceColor.None && PathCheck(game._board[i, j], game._board, game))
 					ratings[i, j] /= 256;
 				
@@ -70,8 +70,8 @@ public static class HexAI
 		int bestRow = 0;
 		int bestCol = 0;
 		int bestRating = -1;
-		for (int i = 0; i < 11; i++) {
-			for (int j = 0; j < 11; j++) {
+		for (int i = 0; i < HexGame.BOARD_SIZE; i++) {
+			for (int j = 0; j < HexGame.BOARD_SIZE; j++) {
 				if (game._board[i, j].Color == HexPiece.PieceColor.None && ratings[i, j] > bestRating){
 					bestRow = i;
 					bestCol = j;
@@ -91,15 +91,15 @@ public static class HexAI
 		List<HexPiece> result = new List<HexPiece>();
 		if (row > 0)
 			result.Add(board[row - 1, col]);
-		if (row + 1 < 11)
+		if (row + 1 < HexGame.BOARD_SIZE)
 			result.Add(board[row + 1, col]);
 		if (col > 0)
 			result.Add(board[row, col - 1]);
-		if (col + 1 < 11)
+		if (col + 1 < HexGame.BOARD_SIZE)
 			result.Add(board[row, col + 1]);
 		if (row > 0 && col > 0)
 			result.Add(board[row - 1, col - 1]);
-		if (row + 1 < 11 && col + 1 < 11)
+		if (row + 1 < HexGame.BOARD_SIZE && col + 1 < HexGame.BOARD_SIZE)
 			result.Add(board[row + 1, col + 1]);
 		return result;
 	}
@@ -113,11 +113,11 @@ public static class HexAI
 		int colDiff = a.Col - b.Col;
 		int i = a.Row;
 		int j = a.Col;
-		while (i >= 0 && j >= 0 && i < 11 && j < 11 && board[i, j].Color == HexPiece.PieceColor.None) {
+		while (i >= 0 && j >= 0 && i < HexGame.BOARD_SIZE && j < HexGame.BOARD_SIZE && board[i, j].Color == HexPiece.PieceColor.None) {
 			i += rowDiff;
 			j += colDiff;
 		}
-		return (i >= 0 && j >= 0 && i < 11 && j < 11) ? null : board[i - rowDiff, j - colDiff];
+		return (i >= 0 && j >= 0 && i < HexGame.BOARD_SIZE && j < HexGame.BOARD_SIZE) ? null : board[i - rowDiff, j - colDiff];
 	}
 	
 	public static bool PathCheck(HexPiece a, HexPiece[,] board, HexGame game) {

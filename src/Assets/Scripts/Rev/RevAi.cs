@@ -85,8 +85,7 @@ public class RevAi
     {
         if (depth >= maxDepth)
         {
-            int score = board.GetScore(this.Color) - board.GetScore(RevPiece.OpposingColor(this.Color));
-            return score;
+            return board.GetScore(this.Color) - board.GetScore(RevPiece.OpposingColor(this.Color));
         }
         int returnScore = Int32.MinValue;
         IRevPiece[] moves = board.GetPotentialMoves(currentColor).ToArray();
@@ -156,8 +155,7 @@ public class RevAi
 
     private int CalculatePieceScore(RevBoard board, RevPiece.PieceColor color, IRevPiece piece)
     {
-        int score = board.GetFlips(color, piece.Row, piece.Col).Count + _pieceScores[piece.Row, piece.Col];
-        return score;
+        return board.GetFlips(color, piece.Row, piece.Col).Count + _pieceScores[piece.Row, piece.Col];
     }
 
     public class RevPieceCoordsComparer : IEqualityComparer<IRevPiece>

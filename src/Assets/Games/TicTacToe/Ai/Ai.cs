@@ -43,8 +43,7 @@ namespace Assets.Games.TicTacToe.Ai
             rootState.GenerateFutureStates(level);
             rootState.AnalyzeCurrentState();
 
-            var bestMove = GetBestMove(rootState);
-            return bestMove;
+            return GetBestMove(rootState);
         }
 
         private Piece GetBestMove(BoardState boardState) {
@@ -341,7 +340,7 @@ namespace Assets.Games.TicTacToe.Ai
 
             if (FutureStates != null && FutureStates.Count > 0)
             {
-                var index = 0;
+                var futureStrength = 0;
                 if (Player == AiPlayer)
                 {
                     
@@ -349,10 +348,10 @@ namespace Assets.Games.TicTacToe.Ai
 
                     for (int i = 0; i < FutureStates.Count; i++)
                     {
-                        index = FutureStates[i].AnalyzeCurrentState();
-                        if (index < strength)
+                        futureStrength = FutureStates[i].AnalyzeCurrentState();
+                        if (futureStrength < strength)
                         {
-                            strength = index;
+                            strength = futureStrength;
                         }
                     }
                 }
@@ -363,10 +362,10 @@ namespace Assets.Games.TicTacToe.Ai
 
                     for (int i = 0; i < FutureStates.Count; i++)
                     {
-                        index = FutureStates[i].AnalyzeCurrentState();
-                        if (index > strength)
+                        futureStrength = FutureStates[i].AnalyzeCurrentState();
+                        if (futureStrength > strength)
                         {
-                            strength = index;
+                            strength = futureStrength;
                         }
                     }
                 }
@@ -438,28 +437,28 @@ namespace Assets.Games.TicTacToe.Ai
         public int Calculate2InARowFactor()
         {
             var strength = 0;
-            var index = 0;
-            var tempIndex = 0;
+            var opponentRows = 0;
+            var aiRows = 0;
 
             foreach (SubBoard sb in CurrentState.SubBoards)
             {
-                index = sb.CheckTwoInARow(Ai.OpposingPlayer(AiPlayer));
-                tempIndex = sb.CheckTwoInARow(AiPlayer);
+                opponentRows = sb.CheckTwoInARow(Ai.OpposingPlayer(AiPlayer));
+                aiRows = sb.CheckTwoInARow(AiPlayer);
 
-                if (tempIndex == 1)
+                if (aiRows == 1)
                 {
                     strength += 10;
                 }
-                else if (tempIndex > 1)
+                else if (aiRows > 1)
                 {
                     strength += 30;
                 }
 
-                if (index == 1)
+                if (opponentRows == 1)
                 {
                     strength += -10;
                 }
-                else if (index > 1)
+                else if (opponentRows > 1)
                 {
                     strength += -30;
                 }
@@ -469,28 +468,28 @@ namespace Assets.Games.TicTacToe.Ai
             return strength;
         }
 
-        private List<int> GetBoardIdsByType(PlayerType type)
+        private List<int> GetBoardScoresByType(PlayerType type)
         {
-            var ids = new List<int>();
+            var scores = new List<int>();
             foreach (SubBoard sb in CurrentState.SubBoards)
             {
                 if (sb.Winner == type)
                 {
-                    ids.Add(sb.Score);
+                    scores.Add(sb.Score);
                 }
             }
 
-            return ids;
+            return scores;
         }
 
         public int Calculate2InARowTileFactor()
         {
             var strength = 0;
-            var index = 0;
-            var tempIndex = 0;
-            var emptyBoards = GetBoardIdsByType(PlayerType.Empty);
-            var opponentBoards = GetBoardIdsByType(Ai.OpposingPlayer(AiPlayer));
-            var aiBoards = GetBoardIdsByType(AiPlayer);
+            var opponentRows = 0;
+            var aiRows = 0;
+            var emptyBoards = GetBoardScoresByType(PlayerType.Empty);
+            var opponentBoards = GetBoardScoresByType(Ai.OpposingPlayer(AiPlayer));
+            var aiBoards = GetBoardScoresByType(AiPlayer);
 
             var i = 0;
             var j = 0;
@@ -511,7 +510,7 @@ namespace Assets.Games.TicTacToe.Ai
                         {
                             if (opponentBoards[i] + opponentBoards[j] + emptyBoards[k] == 15)
                             {
-                                index++;
+                                opponentRows++;
                                 break;
                             }
                         }
@@ -534,7 +533,7 @@ namespace Assets.Games.TicTacToe.Ai
                         {
                             if (aiBoards[i] + aiBoards[j] + emptyBoards[k] == 15)
                             {
-                                tempIndex++;
+                                aiRows++;
                                 break;
                             }
                         }
@@ -542,20 +541,20 @@ namespace Assets.Games.TicTacToe.Ai
                 }
             }
 
-            if (tempIndex == 1)
+            if (aiRows == 1)
             {
                 strength += 100;
             }
-            else if (tempIndex > 1)
+            else if (aiRows > 1)
             {
                 strength += 300;
             }
 
-            if (index == 1)
+            if (opponentRows == 1)
             {
                 strength += -100;
             }
-            else if (index > 1)
+            else if (opponentRows > 1)
             {
                 strength += -300;
             }
@@ -716,36 +715,36 @@ namespace Assets.Games.TicTacToe.Ai
 
         public int CheckTwoInARow(PlayerType player)
         {
-            var aiEmptyScores = GetScores(PlayerType.Empty);
-            var aiScores = GetScores(player);
-            var index = 0;
-            if (aiScores != null && aiScores.Count > 1)
+            var emptyScores = GetScores(PlayerType.Empty);
+            var playerScores = GetScores(player);
+            var rows = 0;
+            if (playerScores != null && playerScores.Count > 1)
             {
                 
                 var i = 0;
                 var j = 1;
                 var k = 0;
 
-                for (; i < aiScores.Count - 1; i++)
+                for (; i < playerScores.Count - 1; i++)
                 {
                     j = i + 1;
-                    for (; j < aiScores.Count; j++)
+                    for (; j < playerScores.Count; j++)
                     {
                         k = 0;
-                        for (; k < aiEmptyScores.Count; k++)
+                        for (; k < emptyScores.Count; k++)
                         {
-                            if (aiScores[i] + aiScores[j] + aiEmptyScores[k] == 15)
+                            if (playerScores[i] + playerScores[j] + emptyScores[k] == 15)
                             {
                                 
-                                index++;
-                                aiEmptyScores.RemoveAt(k);
+                                rows++;
+                                emptyScores.RemoveAt(k);
                                 break;
                             }
                         }
                     }
                 }
             }
-            return index;
+            return rows;
         }
 
         public List<Piece> GetEmptyPieces()
