@@ -140,22 +140,20 @@ public class ShipShip : MonoBehaviour {
 		float minDist = float.MaxValue;
 		int row = -1;
 		int col = -1;
-		for (int i = 0; i < 10; i++) {
-			for (int j = 0; j < 10; j++) {
+		for (int i = 0; i < ShipGame.BOARD_SIZE; i++) {
+			for (int j = 0; j < ShipGame.BOARD_SIZE; j++) {
 				float distance = (game._board [boardId, i, j].transform.position - transform.position + offset).magnitude;
 				if (distance < minDist) {
 					minDist = distance;
-					row = j;
-					col = i;
+					row = i;
+					col = j;
 				}
 			}
 		}
 
-		transform.position = game._board [boardId, col, row].transform.position + offset + new Vector3 (0f, 0f, -0.5f);
+		transform.position = game._board [boardId, row, col].transform.position + offset + new Vector3 (0f, 0f, -0.5f);
 
-		bool retVal = InaBoard () && Settle (col, row);
-
-		return retVal;
+		return InaBoard () && Settle (row, col);
 	}
 
 	bool Settle(int row, int col) {
@@ -170,7 +168,7 @@ public class ShipShip : MonoBehaviour {
 
 		Fields.Add (game._board [boardId, row, col]);
 
-		bool print = true;
+		bool free = true;
 		if (size > 1) {
 			Fields.Add (game._board [boardId, row - VerticalRow, col + HorizontalRow]);
 		}
@@ -183,11 +181,11 @@ public class ShipShip : MonoBehaviour {
 
 		foreach (ShipField field in Fields) {
 			if (field.Color == ShipField.PieceColor.Occupied || field.Color == ShipField.PieceColor.Red) {
-				print = false;
+				free = false;
 			}
 		}
 
-		if (print) {
+		if (free) {
 			foreach (ShipField field in Fields) {
 				field.Color = ShipField.PieceColor.Occupied;
 			}
@@ -197,7 +195,7 @@ public class ShipShip : MonoBehaviour {
 			Fields.Clear ();
 		}
 
-		return print;
+		return free;
 	}
 
 	public void PlaceOnFields() {

@@ -30,8 +30,8 @@ public class ShipBoardOp : MonoBehaviour {
         if (ships.isMyTurn && ships.readyMe && ships.readyOpponent && ships.GameOn)
         {
             Vector3 mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            for (int i = 0; i < 10; ++i )
-                for (int j = 0; j < 10; ++j)
+            for (int i = 0; i < ShipGame.BOARD_SIZE; ++i )
+                for (int j = 0; j < ShipGame.BOARD_SIZE; ++j)
                         if (ships._board[1, i, j].GetComponent<BoxCollider2D>().OverlapPoint(new Vector2(mouse.x, mouse.y)))
                             piece = ships._board[1, i, j];
 
@@ -55,8 +55,8 @@ public class ShipBoardOp : MonoBehaviour {
         if (ships.isMyTurn && ships.readyMe && ships.readyOpponent && ships.GameOn)
         {
             Vector3 mouse = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-            for (int i = 0; i < 10; ++i)
-                for (int j = 0; j < 10; ++j)
+            for (int i = 0; i < ShipGame.BOARD_SIZE; ++i)
+                for (int j = 0; j < ShipGame.BOARD_SIZE; ++j)
                     if (ships._board[1, i, j].GetComponent<BoxCollider2D>().OverlapPoint(new Vector2(mouse.x, mouse.y)))
                         piece = ships._board[1, i, j];
 
