@@ -10,7 +10,7 @@ public class SceneComponentTests
 		EngineHost.LoadScene("Lobby");
 		Camera.main.aspect = 4f / 3f;
 		World.Run(0.1f);
-		Assert.Equal(4.5f / 0.5f * 0.9876543209876543f * 0.75f, Camera.main.orthographicSize, 4);
+		Assert.Equal(5f * 16f / 9f * 0.75f, Camera.main.orthographicSize, 4);
 		Transform theme = World.Get("Themes").transform.GetChild(0);
 		Assert.Equal(4f / 3f, theme.GetChild(0).localScale.y, 4);
 		Assert.Equal(5f / 3f, World.Get("GameInfoText").transform.position.y, 4);

@@ -5,6 +5,6 @@ public class CameraLobby : MonoBehaviour
     private void Start()
     {
         Camera c = this.GetComponent<Camera>();
-        c.orthographicSize = 4.5f / 0.5f * 0.9876543209876543f / c.aspect;
+        c.orthographicSize = 5f * 16f / 9f / c.aspect;
     }
 }

@@ -293,7 +293,7 @@ public class LeaderboardMain : DragVertical
             username.transform.localScale = 0.1f * Vector3.one;
             if (username.renderer.bounds.size.x > 6)
             {
-                float scale = 0.6f / ((TextMesh)username).renderer.bounds.size.x;
+                float scale = 0.6f / username.renderer.bounds.size.x;
                 username.transform.localScale = new Vector3(scale, scale, scale);
             }
 

@@ -91,9 +91,9 @@ public class LobbyList : DragVertical {
 		if (gameId >= 0) {
 			GameObject th = (GameObject) Instantiate(theme[gameId]);
 			th.transform.parent = themeParent.transform;			
-			Animator GameInfo = themeParent.transform.GetChild(0).GetChild(1).GetComponent<Animator>();
+			Animator gameInfo = themeParent.transform.GetChild(0).GetChild(1).GetComponent<Animator>();
 			QuestionButton.Action += delegate(object sender, EventArgs e) {
-				GameInfo.Play("GameInfoOn");
+				gameInfo.Play("GameInfoOn");
 			};
 			
 			themeParent.transform.GetChild(0).GetChild(0).GetComponent<Align>().cam = mainCamera;
@@ -320,8 +320,7 @@ public class LobbyList : DragVertical {
 				bottle.transform.GetChild (0).GetChild (0).GetComponent<SpriteRenderer> ().sprite = row.transform.GetChild (0).GetComponent<SpriteRenderer> ().sprite;
 				bottle.transform.GetChild (0).GetChild (3).GetComponent<TextMesh> ().text = "+" + row.User.StakeYourWin + "★";
 				bottle.transform.GetChild (0).GetChild (4).GetComponent<TextMesh> ().text = " -" + statsMine.PlayerUnpacked.StakeMyLoss + "★";
-				Animator anim2 = bottle.GetComponent<Animator> ();
-				anim2.Play ("Pulse");
+				bottle.GetComponent<Animator> ().Play ("Pulse");
 			} else {
 				bottle.SetActive (false);
 			}
@@ -330,7 +329,7 @@ public class LobbyList : DragVertical {
 
 	override public void SelectPreviousOnArrow () {
 		if (RowSelected != null) {
-			int index = playerList.IndexOf (RowSelected.GetComponent<PlayerRow> ()) - 1;
+			int index = playerList.IndexOf (RowSelected) - 1;
 			if (index >= 0) {
 				Select (playerList [index]);
 				MoveToView (RowSelected.transform.position);
@@ -340,7 +339,7 @@ public class LobbyList : DragVertical {
 
 	override public void SelectNextOnArrow () {
 		if (RowSelected != null) {
-			int index = playerList.IndexOf (RowSelected.GetComponent<PlayerRow> ()) + 1;
+			int index = playerList.IndexOf (RowSelected) + 1;
 			if (index < playerList.Count) {
 				Select (playerList [index]);
 				MoveToView (RowSelected.transform.position);

@@ -73,7 +73,7 @@ public class MenuInit : MonoBehaviour
 			for (int i=0; i<4; i++){
 				if (PlayerRIO.cloudSave.myData [i].Points > 0) {
 					points [i].text = PlayerRIO.cloudSave.myData [i].Points + "★";
-					points [i].color = (2 * PlayerRIO.cloudSave.myData [i].Color + Color.black * 1f) / 3;
+					points [i].color = (2 * PlayerRIO.cloudSave.myData [i].Color + Color.black) / 3;
 				} else
 					points [i].text = "";
 			}
@@ -147,8 +147,7 @@ public class MenuInit : MonoBehaviour
 		GUIStyle st=new GUIStyle(GUI.skin.textField);
 		st.fontSize=nicknameFontSize;
 		st.alignment=TextAnchor.MiddleLeft;
-		BoxCollider2D b=nicknameBoxBottom;
-		b=nicknameBoxOverButton;
+		BoxCollider2D b=nicknameBoxOverButton;
 
 		Vector3 min=b.bounds.min;
 		Vector3 max=b.bounds.max;

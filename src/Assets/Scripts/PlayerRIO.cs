@@ -151,18 +151,18 @@ public class PlayerRIO : IComparable {
 			try {
 				for (int i = 0; i < HistoryLen; i++) {
 					p.History [i] = Int32.Parse (packSplit [1 + i], 
-						System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+						CultureInfo.InvariantCulture.NumberFormat);
 				}
 			} catch (Exception) {
 				// problem with History
 			}
 			try {
 				p.StatEscapes = Int32.Parse (packSplit [9], 
-					System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+					CultureInfo.InvariantCulture.NumberFormat);
 				p.StatLoses = Int32.Parse (packSplit [8], 
-					System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+					CultureInfo.InvariantCulture.NumberFormat);
 				p.StatWins = Int32.Parse (packSplit [7], 
-					System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
+					CultureInfo.InvariantCulture.NumberFormat);
 			} catch (Exception) {
 				// problem with Stats
 			}
@@ -180,11 +180,11 @@ public class PlayerRIO : IComparable {
 	public string Pack () {
 		string packed = Id + recordSeparator;
         for (int i = 0; i < HistoryLen; i++) {
-            packed += History[i].ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat) + recordSeparator;
+            packed += History[i].ToString(CultureInfo.InvariantCulture.NumberFormat) + recordSeparator;
         }
-        packed += StatWins.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat) + recordSeparator;
-        packed += StatLoses.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat) + recordSeparator;
-        packed += StatEscapes.ToString(System.Globalization.CultureInfo.InvariantCulture.NumberFormat) + recordSeparator;
+        packed += StatWins.ToString(CultureInfo.InvariantCulture.NumberFormat) + recordSeparator;
+        packed += StatLoses.ToString(CultureInfo.InvariantCulture.NumberFormat) + recordSeparator;
+        packed += StatEscapes.ToString(CultureInfo.InvariantCulture.NumberFormat) + recordSeparator;
         packed += Flag + recordSeparator;
 		packed += Name;
 		return packed;

@@ -16,7 +16,7 @@ public class InviteList : DragVertical {
 		if (!inviteSet.Contains (p.Id) && p.Id != lobby.statsMine.PlayerUnpacked.Id) {
 			GameObject inviteObject = Instantiate(Invite) as GameObject;
 			inviteObject.transform.parent = gameObject.transform;
-			inviteObject.transform.position = new Vector3 (2.575f - box.size.x/2, -1.3f + box.size.y/2 + box.center.y - ((float)2.5f * pos)) + gameObject.transform.position;
+			inviteObject.transform.position = new Vector3 (2.575f - box.size.x/2, -1.3f + box.size.y/2 + box.center.y - (2.5f * pos)) + gameObject.transform.position;
 			
 			//Set the name of the player and its size;
 			GameObject nameObject = inviteObject.transform.GetChild(0).GetChild(3).gameObject;
