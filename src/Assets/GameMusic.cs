@@ -32,7 +32,7 @@ public class GameMusic : MonoBehaviour
         if (instance != null)
         {
             instance.GetComponent<AudioSource>().Stop();
-            Destroy(instance);
+            Destroy(instance.gameObject);
         }
 
         instance = this;

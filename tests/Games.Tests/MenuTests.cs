@@ -106,6 +106,15 @@ public class MenuTests
 		World.Load("GameSelect");
 		Assert.Equal(0, GameMusic.MusicOn);
 		Assert.Equal(1, GameMusic.SoundOn);
+
+		// a scene whose music has another clip replaces the menu's music object
+		GameObject menuMusic = World.Get("GameMusic");
+		var gameMusic = new GameObject("GameMusic");
+		gameMusic.AddComponent<AudioSource>().clip = new AudioClip { name = "GameTheme" };
+		gameMusic.AddComponent<GameMusic>();
+		World.Run(0.1f);
+		Assert.True(menuMusic == null);
+		Assert.Same(gameMusic.GetComponent<GameMusic>(), GameMusic.GetInstance());
 	}
 
 	[Fact]
