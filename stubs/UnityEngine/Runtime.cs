@@ -60,6 +60,11 @@ namespace UnityEngine
 		public static void SetString(string key, string value)
 		{
 			values[key] = value;
+			Save();
+		}
+
+		public static void Save()
+		{
 			if (path != null)
 				File.WriteAllLines(path, values.Select(p => Escape(p.Key) + "\t" + Escape(p.Value)));
 		}
@@ -92,6 +97,7 @@ namespace UnityEngine
 	{
 		internal static System.Random generator = new System.Random();
 		public static float value { get { return (float)generator.NextDouble(); } }
+		public static int Range(int min, int max) { return generator.Next(min, max); }
 	}
 
 	public static class Debug

@@ -61,6 +61,12 @@ public class HexTests
 		}
 		Assert.Equal(game.MyColor, game.CurrentColor);
 		Assert.Empty(EngineHost.Errors);
+
+		// with Random.value at 1 the playouts pick the last open cell, not one past it
+		game = Play.Start<HexGame>("Hex", 3);
+		game.OnPieceClicked(5, 5);
+		game.OnPieceClicked(2, 3);
+		World.RandomAtOne(() => Assert.Equal(C.None, HexAI.MakeMove(game).Color));
 	}
 
 	[Fact]

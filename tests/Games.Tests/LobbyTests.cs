@@ -150,6 +150,10 @@ public class LobbyTests
 		Assert.True(World.Until(() => Row(lobby, dan) == null));
 		Assert.Empty(lobby.invites.inviteList);
 		Assert.False(lobby.playerDictionary.ContainsKey(dan));
+		// an accept of Dan's invite that comes back refused after he left
+		Coroutine accept = lobby.StartCoroutine(lobby.AcceptInvite(dan));
+		Assert.True(World.Until(() => accept.done));
+		Assert.Empty(EngineHost.Errors);
 	}
 
 	[Fact]
@@ -188,5 +192,9 @@ public class LobbyTests
 		Assert.Equal(4, lobby.playerList.Count);
 		for (int i = 0; i < 50 && lobby.invites.inviteList.Count == 0; i++) World.Tap("DevInvite");
 		Assert.Single(lobby.invites.inviteList);
+		// Random.value may be 1: the last row, mine, is picked, not one past it
+		World.RandomAtOne(() => { World.Tap("DevInvite"); World.Tap("DevRemove"); });
+		Assert.Equal(4, lobby.playerList.Count);
+		Assert.Empty(EngineHost.Errors);
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -118,12 +119,24 @@ public class MenuTests
 	}
 
 	[Fact]
-	public void MoreGamesOpensTheStoreAddress()
+	public void MoreGamesOpensTheStoreAddressAndExitSavesTheNameBeforeEndingTheProgram()
 	{
 		World.Fresh();
 		World.Load("GameSelect");
 		string output = World.Output(() => World.Tap("MoreGames"));
 		Assert.Contains("OpenURL: https://play.google.com/store/apps/details?id=com.samplegames.app", output);
+
+		string prefs = Path.GetTempFileName();
+		var app = Process.Start(new ProcessStartInfo("dotnet", "\"" + World.Built("example", "Example.dll") + "\" --prefs \"" + prefs + "\"")
+			{ UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+		app.OutputDataReceived += (s, e) => { };
+		app.BeginOutputReadLine();
+		app.StandardInput.WriteLine("type Dana");
+		app.StandardInput.WriteLine("tap Exit");
+		bool ended = app.WaitForExit(60000);
+		if (!ended) app.Kill();
+		Assert.True(ended);
+		Assert.Contains("UserName\tDana", File.ReadAllText(prefs));
 	}
 
 	[Fact]

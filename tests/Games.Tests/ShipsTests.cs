@@ -67,7 +67,8 @@ public class ShipsTests
 		Play.Tap(water);
 		Assert.Equal(F.Missed, water.Color);
 		Assert.False(game.isMyTurn);
-		WaitMyTurn(game);
+		// with Random.value at 1 the computer shoots the last open field, not one past it
+		World.RandomAtOne(() => WaitMyTurn(game));
 		ShipField single = theirs[9].Fields[0];
 		Play.Tap(single);
 		World.Run(1);

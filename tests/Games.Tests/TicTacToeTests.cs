@@ -121,6 +121,12 @@ public class TicTacToeTests
 		TTTAI.AIMove(game);
 		Assert.Equal(C.Black, game.board[1, 1].subBoard[0, 2].Color);
 		Assert.Equal(C.Black, game.board[1, 1].Color);
+
+		// with Random.value at 1 it takes the last of the equal best moves, not one past it
+		game = Play.Start<TTTGame>("TicTacToe", 0);
+		PlayerRIO.opponent = PlayerRIO.CreateAI(PlayerRIO.AiDifficultyLevel.Medium);
+		World.RandomAtOne(() => TTTAI.AIMove(game));
+		Assert.Single(game.board.Cast<TTTSubBoard>().SelectMany(s => s.subBoard.Cast<TTTPiece>()), p => p.Color != C.None);
 	}
 }
 

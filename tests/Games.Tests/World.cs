@@ -87,6 +87,26 @@ public static class World
 
 	public static string Text(string name, int index = 0) { return Get(name, index).GetComponent<TextMesh>().text; }
 
+	// Runs the action with Random.value at 1, the top of Unity's inclusive range.
+	public static void RandomAtOne(Action action)
+	{
+		System.Random before = UnityEngine.Random.generator;
+		UnityEngine.Random.generator = new Top();
+		try { action(); }
+		finally { UnityEngine.Random.generator = before; }
+	}
+
+	class Top : System.Random { protected override double Sample() { return 1 - 1e-12; } }
+
+	// The path of a project's built program, found from the test's own folder.
+	public static string Built(string project, string dll)
+	{
+		string dir = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(dir, "Games.csproj"))) dir = Path.GetDirectoryName(dir);
+		return Directory.GetFiles(Path.Combine(dir, project, "bin"), dll, SearchOption.AllDirectories)
+			.OrderByDescending(File.GetLastWriteTimeUtc).First();
+	}
+
 	public static string Output(Action action)
 	{
 		TextWriter before = Console.Out;
@@ -115,10 +135,7 @@ public static class Server
 
 	static void Start()
 	{
-		string dir = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(dir, "Games.csproj"))) dir = Path.GetDirectoryName(dir);
-		string dll = Directory.GetFiles(Path.Combine(dir, "stubs", "GameService", "bin"), "GameService.dll", SearchOption.AllDirectories)
-			.OrderByDescending(File.GetLastWriteTimeUtc).First();
+		string dll = World.Built(Path.Combine("stubs", "GameService"), "GameService.dll");
 		var listener = new TcpListener(System.Net.IPAddress.Loopback, 0);
 		listener.Start();
 		int port = ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;

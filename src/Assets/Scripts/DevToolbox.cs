@@ -25,10 +25,10 @@ public class DevToolbox : MonoBehaviour
                 lobby.PlayerAdd(RandomPlayer());
                 break;
             case FunctionalityId.PlayerRemove:
-                lobby.PlayerRemove(lobby.playerList[(int)(UnityEngine.Random.value * lobby.playerList.Count)].User.Id);
+                lobby.PlayerRemove(lobby.playerList[UnityEngine.Random.Range(0, lobby.playerList.Count)].User.Id);
                 break;
             case FunctionalityId.Invite:
-                invites.InviteAdd(lobby.playerList[(int)(UnityEngine.Random.value * lobby.playerList.Count)].User.Id);
+                invites.InviteAdd(lobby.playerList[UnityEngine.Random.Range(0, lobby.playerList.Count)].User.Id);
                 break;
         }
     }

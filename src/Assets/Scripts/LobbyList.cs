@@ -455,7 +455,7 @@ public class LobbyList : DragVertical {
 			if (doc.FirstChild.InnerText == "true") {
 				StartCoroutine(Game.RioSendMessage (playerId, "GAMEON", "ACTION:"+PlayerRIO.me.Id));
 				StartGame (playerId, false);
-			} else {
+			} else if (playerDictionary.ContainsKey (playerId)) {
 				// clear invites
 				playerDictionary[playerId].parentRow.Status = PlayerRow.PlayerStatus.Default;
 				invites.InviteRemove (playerId);

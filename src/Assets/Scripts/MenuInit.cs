@@ -95,6 +95,9 @@ public class MenuInit : MonoBehaviour
 
 	void Exit_Action (object sender, EventArgs e)
 	{
+		// killing the process skips OnDestroy: save the name and flush PlayerPrefs first
+		PlayerRIO.cloudSave.SaveName ();
+		PlayerPrefs.Save ();
 		Process.GetCurrentProcess ().Kill ();
 	}
 

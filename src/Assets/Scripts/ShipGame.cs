@@ -1011,7 +1011,7 @@ public class ShipGame : Game {
 				int index = 0;
 				
 				for (int i = 0; i < fieldsChosen.Length; i++) {
-					fieldsChosen[i] = fieldsAll[(int)(UnityEngine.Random.value * moves.Count - 0.0000001f)];
+					fieldsChosen[i] = fieldsAll[UnityEngine.Random.Range(0, moves.Count)];
 
 					int neighboursFree = 0;
 					if (fieldsChosen[i].Row - 1 >= 0 && moves.Contains(_board[0, fieldsChosen[i].Row - 1, fieldsChosen[i].Col])) {

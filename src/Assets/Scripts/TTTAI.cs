@@ -176,7 +176,7 @@ public static class TTTAI {
 			}
 		}
 		
-		int pick = (int)(Random.value * stronkMoves.Count - .0000001f);
+		int pick = Random.Range(0, stronkMoves.Count);
 		game.MakeMove(game.CurrentColor, stronkMoves[pick]);
 
 	}

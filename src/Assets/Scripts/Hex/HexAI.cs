@@ -39,7 +39,7 @@ public static class HexAI
 			
 			int count = empty.Length;
 			while (count > 0) {
-				int pick = (int)(Random.value * count - 0.0000001f);
+				int pick = Random.Range(0, count);
 				
 				playout[empty[pick].Row, empty[pick].Col].Color = color;
 				
